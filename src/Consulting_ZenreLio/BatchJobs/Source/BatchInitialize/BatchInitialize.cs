@@ -46,7 +46,7 @@ namespace QuavoVel
         FileInfo fileInfo = new FileInfo(Assembly.GetEntryAssembly().Location);
         string   directory = fileInfo.Directory.ToString();
 
-        this.configurationPath = directory + "\\EPBatchFacility.xml";
+        this.configurationPath = Path.Combine(directory, "EPBatchFacility.xml");
 
         BatchTrackManager.Instance.Initialize(this.login, this.dataSource);
     }
