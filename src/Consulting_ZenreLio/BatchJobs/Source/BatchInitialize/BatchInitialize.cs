@@ -81,7 +81,7 @@ namespace QuavoVel
          //
          // -- bracket name for easy DOS SET processing
          //
-         string workflowNameInDollar = "[" + workflowName + "]";
+         string workflowNameInBrackets = "[" + workflowName + "]";
 
          switch (result)
          {
@@ -89,10 +89,10 @@ namespace QuavoVel
                Console.WriteLine("Usage: [user] [data source] [workflow name] [task name]...");
                break;
             case (int) ReturnCode.CANNOT_INITIALIZE:
-               Console.WriteLine("Cannot initialize batch " + workflowNameInDollar);
+               Console.WriteLine("Cannot initialize batch " + workflowNameInBrackets);
                break;
             default:
-               Console.WriteLine("Batch initialized "       + workflowNameInDollar);
+               Console.WriteLine("Batch initialized "       + workflowNameInBrackets);
                break;
          }
 
